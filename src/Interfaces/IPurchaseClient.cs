@@ -9,14 +9,14 @@ namespace Clients.Method.Interfaces;
 /// </summary>
 public interface IPurchaseClient
 {
-    RestResponse Purchase(long registerid);
+    RestResponse Purchase(long registerId);
     
     /// <summary>
     /// Returns the registered order, and its id feeds the other calls.
     /// </summary>
     RestResponse<Order> Register(int amount, string description, string? mtdRef = null);
     
-    RestResponse<Order> GetOrder(long registerid);
+    RestResponse<Order> GetOrder(long registerId);
     
     /// <summary>
     /// Amount and currency are both signed, so they must match what the gateway expects for the
