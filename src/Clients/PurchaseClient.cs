@@ -57,7 +57,7 @@ public class PurchaseClient : BaseMethodClient, IPurchaseClient
             // statuses come back through the returned response.
             Logger.Error(ex, "{ErrorMessage}", ex.Message);
 
-            var response = new RestResponse<Models.Order>
+            var response = new RestResponse<Order>
             {
                 ErrorException = ex,
                 ErrorMessage = ex.Message
@@ -168,7 +168,7 @@ public class PurchaseClient : BaseMethodClient, IPurchaseClient
             
             // The logged URI includes the signature but never the key.
             Logger.Debug("[{Client}] Uri запроса перед отправкой: {Uri}", nameof(PurchaseClient), RestClient.BuildUri(request).ToString());
-            var response = RestClient.Execute<Models.Order>(request, Logger);
+            var response = RestClient.Execute<Order>(request, Logger);
             Logger.Information("Регистрация платежа: {@Order}", response.Content);
             return response;
         }
@@ -176,7 +176,7 @@ public class PurchaseClient : BaseMethodClient, IPurchaseClient
         {
             Logger.Error(ex, "{ErrorMessage}", ex.Message);
 
-            var response = new RestResponse<Models.Order>
+            var response = new RestResponse<Order>
             {
                 ErrorException = ex,
                 ErrorMessage = ex.Message
